@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ZX_AAA_Workshop
+{
+	public partial class App : Application
+	{
+	}
+}

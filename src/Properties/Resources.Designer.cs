@@ -1,0 +1,33 @@
+namespace ZX_AAA_Workshop.Properties
+{
+	/// <summary>
+	/// A strongly-typed resource class, for looking up localized strings, etc.
+	/// </summary>
+	[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+	[global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+	internal class Resources
+	{
+		private static global::System.Resources.ResourceManager resourceMan;
+
+		/// <summary>
+		/// Returns the cached ResourceManager instance used by this class.
+		/// </summary>
+		internal static global::System.Resources.ResourceManager ResourceManager
+		{
+			get
+			{
+				if (resourceMan == null)
+					resourceMan = new global::System.Resources.ResourceManager("ZX_AAA_Workshop.Properties.Resources", typeof(Resources).Assembly);
+				return resourceMan;
+			}
+		}
+
+		/// <summary>
+		/// The XAML of the default Settings.
+		/// </summary>
+		internal static string DefaultSettings
+		{
+			get { return ResourceManager.GetString("DefaultSettings"); }
+		}
+	}
+}
