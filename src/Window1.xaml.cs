@@ -111,6 +111,9 @@ namespace ZX_AAA_Workshop
 				// is dragged. It is null when no add is in progress.
 				var snapshotDefinitions = SnapshotDefinitions.Concat(new[]{NewEmulatorParameters}).Where(def=>def != null);
 				var snapshots = MakeSnapshots(WithBorder.IsChecked ?? false, snapshotDefinitions);
+				// The view shows copies (WpfBitmapSource), so the replaced captures' bitmaps are released.
+				foreach (var oldSnapshot in Snapshots.ItemsSource as Snapshot[] ?? Array<Snapshot>.Empty)
+					oldSnapshot.Bitmap.Dispose();
 				Snapshots.ItemsSource = snapshots;
 				return snapshots;
 			}
