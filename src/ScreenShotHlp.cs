@@ -128,21 +128,21 @@ namespace ZX_AAA_Workshop {
         /// <param name="hWnd">The handle to the window</param>
         /// <returns>The client rectangle</returns>
         public static Int32Rect GetClientRect(IntPtr hWnd) {
-            RECT r1;
-            User32.GetClientRect(hWnd, out r1);
-            POINT p = new POINT();
-            User32.ClientToScreen(hWnd, ref p);
-            RECT r2 = new RECT();
-            User32.GetWindowRect(hWnd, ref r2);
+            RECT clientRect;
+            User32.GetClientRect(hWnd, out clientRect);
+            POINT clientOrigin = new POINT();
+            User32.ClientToScreen(hWnd, ref clientOrigin);
+            RECT windowRect = new RECT();
+            User32.GetWindowRect(hWnd, ref windowRect);
 
             // x,y is absolute client.left, x,y relative to .left
-            int x = p.x - r2.left;
+            int x = clientOrigin.x - windowRect.left;
             // These offsets are relative to the window's top-left, matching what
             // CaptureWindow(handle, rect) expects. A window at (100,50) with its client origin at
             // (108,81) gives (8,31).
-            int y = p.y - r2.top;
-            int w = r1.right - r1.left;
-            int h = r1.bottom - r1.top;
+            int y = clientOrigin.y - windowRect.top;
+            int w = clientRect.right - clientRect.left;
+            int h = clientRect.bottom - clientRect.top;
 
             return new Int32Rect(x, y, w, h);
         }

@@ -547,12 +547,12 @@ namespace ZX_AAA_Workshop
 				if (processId != Process.GetCurrentProcess().Id)
 				{
 					Process process = Process.GetProcessById(processId);
-					Int32Rect rect1 = ScreenShotHlp.GetClientRect(window);
+					Int32Rect clientRect = ScreenShotHlp.GetClientRect(window);
 					EnsureNewEmulatorParameters();
 					var newEmulatorParameters = NewEmulatorParameters;
 					newEmulatorParameters.ProcessName = process.ProcessName;
 					// Only the size matters for matching, so the origin is zeroed.
-					newEmulatorParameters.WindowRect = new Int32Rect(0, 0, rect1.Width, rect1.Height);
+					newEmulatorParameters.WindowRect = new Int32Rect(0, 0, clientRect.Width, clientRect.Height);
 					newEmulatorParameters.SnapshotRect = FindSnapshotRect(newEmulatorParameters.WindowRect);
 					newEmulatorParameters.NotifyPropertyChanged(null);
 				}
@@ -561,15 +561,15 @@ namespace ZX_AAA_Workshop
 
 		/// <summary>
 		/// Largest whole multiple (1 to 10) of 256x192 that fits, centred in the window. For
-		/// 640x480, r is 2, giving 512x384 at (64, 48). A window smaller than 256x192 is returned
+		/// 640x480, scale is 2, giving 512x384 at (64, 48). A window smaller than 256x192 is returned
 		/// as is.
 		/// </summary>
 		private static Int32Rect FindSnapshotRect(Int32Rect windowRect)
 		{
 			var normalSize = new Size(256, 192);
-			var r = Enumerable.Range(1, 10).LastOrDefault(i => (normalSize.Width*i <= windowRect.Width) && !(normalSize.Height*i > windowRect.Height));
-			if (r == 0) return windowRect;
-			var size = new Size(normalSize.Width * r, normalSize.Height * r);
+			var scale = Enumerable.Range(1, 10).LastOrDefault(i => (normalSize.Width*i <= windowRect.Width) && !(normalSize.Height*i > windowRect.Height));
+			if (scale == 0) return windowRect;
+			var size = new Size(normalSize.Width * scale, normalSize.Height * scale);
 			return new Int32Rect(windowRect.X+(windowRect.Width-size.Width)/2, windowRect.Y+(windowRect.Height-size.Height)/2, size.Width, size.Height);
 		}
 
