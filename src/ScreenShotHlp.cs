@@ -70,8 +70,7 @@ namespace ZX_AAA_Workshop {
                         finally { Gdi32.SelectObject(hdcDest, hOld); }
 
                         // convert back to a bitmap
-                        System.Drawing.Bitmap result = System.Drawing.Image.FromHbitmap(hBitmap);
-                        return result;
+                        return System.Drawing.Image.FromHbitmap(hBitmap);
 
                     }
                     finally { Gdi32.DeleteObject(hBitmap); }

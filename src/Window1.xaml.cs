@@ -33,8 +33,7 @@ namespace ZX_AAA_Workshop
 		{
 			// Settings must exist before InitializeComponent: the Settings property raises no
 			// change notification, so bindings created later would never see it.
-			var settings = LoadSettings() ?? GetDefaultSettings();
-			this.settings = settings;
+			settings = LoadSettings() ?? GetDefaultSettings();
 			InitializeComponent();
 			// Items declared in XAML must be removed; WPF refuses an ItemsSource while Items is
 			// not empty.
@@ -58,8 +57,7 @@ namespace ZX_AAA_Workshop
 				if (File.Exists(path))
 				{
 					var xamlString = File.ReadAllText(path);
-					var result = (Settings) XamlReader.Parse(xamlString);
-					return result;
+					return (Settings) XamlReader.Parse(xamlString);
 				}
 			}
 			catch (Exception x)
@@ -88,14 +86,12 @@ namespace ZX_AAA_Workshop
 		{
 			var filePath = Assembly.GetExecutingAssembly().Location;
 			// Sits next to the executable, e.g. "Tool.exe" becomes "Tool.config".
-			var path = Path.ChangeExtension(filePath, "config");
-			return path;
+			return Path.ChangeExtension(filePath, "config");
 		}
 
 		private static Settings GetDefaultSettings()
 		{
-			var result = (Settings) XamlReader.Parse(Properties.Resources.DefaultSettings);
-			return result;
+			return (Settings) XamlReader.Parse(Properties.Resources.DefaultSettings);
 		}
 
 		/// <summary>
@@ -157,8 +153,7 @@ namespace ZX_AAA_Workshop
 						SavePath.Text = Path.GetDirectoryName(savePath);
 						// In manual mode the format follows the extension the user typed. An
 						// unknown extension falls back to PNG.
-						var newImageFormat = ImageFormats.Select(_imageFormatString => GetImageFormat(_imageFormatString)).FirstOrDefault(_imageFormat => savePath.ToLowerInvariant().EndsWith(GetImageFileExtension(_imageFormat))) ?? ImageFormat.Png;
-						imageFormat = newImageFormat;
+						imageFormat = ImageFormats.Select(_imageFormatString => GetImageFormat(_imageFormatString)).FirstOrDefault(_imageFormat => savePath.ToLowerInvariant().EndsWith(GetImageFileExtension(_imageFormat))) ?? ImageFormat.Png;
 					}
 					snapshot.Bitmap.Save(savePath, imageFormat);
 				}
@@ -202,8 +197,7 @@ namespace ZX_AAA_Workshop
             // Matches a static ImageFormat property name without regard to case. An unknown name
             // throws here.
             var imageFormatProperty = imageFormats.First(p => p.Name.ToLowerInvariant() == imageFormatString.ToLowerInvariant());
-			var imageFormat = (ImageFormat)imageFormatProperty.GetValue(null, Array<object>.Empty);
-			return imageFormat;
+			return (ImageFormat)imageFormatProperty.GetValue(null, Array<object>.Empty);
 		}
 
 		private static string GetImageFileExtension(ImageFormat imageFormat)
@@ -229,15 +223,13 @@ namespace ZX_AAA_Workshop
 					            Process.GetProcessesByName(group.Key)
 					            	.Select(process => new {Process = process, Definitions = group.ToArray()})
 						);
-			var ss =
+			return
 				processAndDefinitions.Select(processWithDefinitions =>
 				{
 					var process = processWithDefinitions.Process;
 					try
 					{
-						Snapshot snapshot = MakeSnapshot(process, processWithDefinitions.Definitions, withBorder);
-						if (snapshot == null) return null;
-						return snapshot;
+						return MakeSnapshot(process, processWithDefinitions.Definitions, withBorder);
 					}
 					catch (Exception exc)
 					{
@@ -247,7 +239,6 @@ namespace ZX_AAA_Workshop
 						return null;
 					}
 				}).Where(snapshot => snapshot != null).ToArray();
-			return ss;
 		}
 		
 		private static Snapshot MakeSnapshot(Process process, SnapshotDefinition[] snapshotDefinitions, bool withBorder)
@@ -276,9 +267,8 @@ namespace ZX_AAA_Workshop
 				if (foundRect.Width < MinWindowRect.Width || foundRect.Height < MinWindowRect.Height) return null;
 			}
 			var bitmap = ScreenShotHlp.CaptureWindow(foundWindow, foundRect);
-			var source = ScreenShotHlp.ToBitmapSource(bitmap);
 			snapshot.Bitmap = bitmap;
-			snapshot.WpfBitmapSource = source;
+			snapshot.WpfBitmapSource = ScreenShotHlp.ToBitmapSource(bitmap);
 			snapshot.Definition = foundSnapshotDefinition;
 			snapshot.WindowTitle = mainWindowTitle;
 			var foundFileName = FindFileName(mainWindowTitle, foundSnapshotDefinition.WindowTitleFormat);
@@ -446,8 +436,7 @@ namespace ZX_AAA_Workshop
 			                        });
 			var step = max.HasValue ? max.Value+1 : 1;
 			var resultFileName = String.Format(step == 1 ? "{0}{2}" : "{0}{1}{2}", nameWithoutExtension, step, extension);
-			var result = Path.Combine(dir, resultFileName);
-			return result;
+			return Path.Combine(dir, resultFileName);
 		}
 
         public ObservableCollection<SnapshotDefinition> SnapshotDefinitions
