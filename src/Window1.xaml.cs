@@ -555,7 +555,7 @@ namespace ZX_AAA_Workshop
 		/// </summary>
 		private static Int32Rect FindSnapshotRect(Int32Rect windowRect)
 		{
-			var normalSize = new Size(256, 192);
+			var normalSize = MinWindowRect.Size();
 			var scale = Enumerable.Range(1, 10).LastOrDefault(i => (normalSize.Width*i <= windowRect.Width) && !(normalSize.Height*i > windowRect.Height));
 			if (scale == 0) return windowRect;
 			var size = new Size(normalSize.Width * scale, normalSize.Height * scale);
